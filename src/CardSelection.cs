@@ -330,6 +330,8 @@ public class CardSelection : MonoBehaviour {
 		piecesMatchOk=0;
 		cardsLeft = 
 			GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].numberOfCards;
+		scoreMatch=
+			GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scorePerMatch;
 		gamePaused = true;
 		
 		NGUITools.SetActive(revealSmoke,false);

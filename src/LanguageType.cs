@@ -1,0 +1,5 @@
+public enum LanguageType
+{
+	_ENGLISH,
+	_ARABIC
+}
