@@ -388,8 +388,8 @@ public class CardSelection : MonoBehaviour {
 		// Cards of a pair share a GameObject name; the name is the match key.
 		if (matchOne.name==matchTwo.name)
 		{
-			// On the last pair only levelEnd plays, not the match sound.
-			if (cardsLeft!=0)
+			// On the last pair only levelEnd plays, not the match sound; the pair is still counted here.
+			if (cardsLeft!=2)
 			{
 				if (GameManager.instance.soundEnabled==true)
 				{

@@ -759,8 +759,8 @@ public class GameUI : MonoBehaviour
 
         powerupParticles.transform.localPosition = new Vector3(1.77f, -2.99f, -15f);
 
-        // The stars come from the fraction of time used. Up to 0.5 gives 3 stars, 0.51 to 0.7
-        // gives 2, and 0.71 to 1 gives 1. UpdateStars uses the same bounds.
+        // The stars come from the fraction of time used. Up to 0.5 gives 3 stars, above that up
+        // to 0.7 gives 2, and above 0.7 gives 1. UpdateStars uses the same bounds.
         if (progressTimerBar.transform.localScale.z <= 0.5f)
         {
             GameManager.instance.UnlockStarSystem(3);
@@ -771,7 +771,7 @@ public class GameUI : MonoBehaviour
             star2Filled.enabled = true;
             star3Filled.enabled = true;
         }
-        else if (progressTimerBar.transform.localScale.z <= 0.7f && progressTimerBar.transform.localScale.z >= 0.51f)
+        else if (progressTimerBar.transform.localScale.z <= 0.7f)
         {
             GameManager.instance.UnlockStarSystem(2);
             star1.enabled = false;
@@ -781,7 +781,7 @@ public class GameUI : MonoBehaviour
             star2Filled.enabled = true;
             star3Filled.enabled = false;
         }
-        else if (progressTimerBar.transform.localScale.z <= 1f && progressTimerBar.transform.localScale.z >= 0.71f)
+        else if (progressTimerBar.transform.localScale.z <= 1f)
         {
             GameManager.instance.UnlockStarSystem(1);
             star1.enabled = false;
@@ -812,6 +812,7 @@ public class GameUI : MonoBehaviour
 
     void ShowLevelCompletedUI()
     {
+        NGUITools.SetActive(restartButtonEndLevel, true);
     }
 
     /// <summary>
@@ -1304,6 +1305,10 @@ public class GameUI : MonoBehaviour
 
     void PurchaseIAP()
     {
+        if (Billing.Purchase())
+        {
+            PurchaseSuccessful();
+        }
     }
 
     /// <summary>
@@ -1500,7 +1505,7 @@ public class GameUI : MonoBehaviour
             NGUITools.SetActive(starGame2, true);
             NGUITools.SetActive(starGame3, true);
         }
-        else if (progressTimerBar.transform.localScale.z <= 0.7f && progressTimerBar.transform.localScale.z >= 0.51f)
+        else if (progressTimerBar.transform.localScale.z <= 0.7f)
         {
             NGUITools.SetActive(starGame1, true);
             NGUITools.SetActive(starGame2, true);
@@ -1515,7 +1520,7 @@ public class GameUI : MonoBehaviour
                 starGame3Bool = true;
             }
         }
-        else if (progressTimerBar.transform.localScale.z <= 1f && progressTimerBar.transform.localScale.z >= 0.71f)
+        else if (progressTimerBar.transform.localScale.z <= 1f)
         {
             NGUITools.SetActive(starGame1, true);
             NGUITools.SetActive(starGame2, false);

@@ -62,11 +62,16 @@ public abstract class GameTest : IDisposable
 		Commands.Run ("card " + card.transform.parent.name.Substring (5));
 	}
 
-	protected static void Match ()
+	protected static void PickPair ()
 	{
 		IGrouping<string, GameObject> pair = Cards ().Where (c => !Commands.FaceUp (c)).GroupBy (c => c.name).First (g => g.Count () == 2);
 		Pick (pair.First ());
 		Pick (pair.Last ());
+	}
+
+	protected static void Match ()
+	{
+		PickPair ();
 		Engine.Run (1.2f);
 	}
 

@@ -177,20 +177,43 @@ public class GameplayTests : GameTest
 	}
 
 	[Theory]
-	[InlineData (0.6f, 2)]
-	[InlineData (0.8f, 1)]
-	public void StarsAndTimeBonusFollowTheBarAtTheEnd (float fill, int stars)
+	[InlineData (0.504f, 2)]
+	[InlineData (0.702f, 1)]
+	public void LevelFinishedBetweenTheFormerStarBandsStillGetsStars (float fill, int stars)
 	{
 		Open (2);
 		WaitForDeal ();
 		Match ();
 		Match ();
 		Match ();
-		WaitForBar (fill);
-		WinLevel ();
+		GameObject[] last = Cards ().ToArray ();
+		Pick (last [0]);
+		// The bar steps 0.006 every 0.4 s: one more step comes before the last match ends the level.
+		WaitForBar (fill - 0.0065f);
+		Pick (last [1]);
+		Engine.Run (8f);
+		Assert.Equal (fill, Bar, 3);
 		Assert.Equal (stars, new[] { UI.star1Filled, UI.star2Filled, UI.star3Filled }.Count (s => s.enabled));
 		Assert.Equal (stars, Level (2).starsCompleted);
+		// No time bonus past 0.2; the reveal power kept unused pays.
 		Assert.Equal (80 + 300, Manager.loadedScore);
+	}
+
+	[Fact]
+	public void MatchSoundPlaysButNotOnTheLastPair ()
+	{
+		Open (2);
+		WaitForDeal ();
+		Match ();
+		Match ();
+		PickPair ();
+		Engine.Run (0.7f);
+		Assert.True (Scenes.selection.matchSound.isPlaying);
+		Engine.Run (1.5f);
+		PickPair ();
+		Engine.Run (0.7f);
+		Assert.True (Scenes.selection.levelEnd.isPlaying);
+		Assert.False (Scenes.selection.matchSound.isPlaying);
 	}
 
 	[Fact]
@@ -252,6 +275,22 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void PaidPurchaseUnlocksAndDealsTheNextLevel ()
+	{
+		Open (18);
+		WaitForDeal ();
+		WinLevel ();
+		Press ("LoadNextLevel");
+		Billing.AnswerPaid (true);
+		Press ("PurchaseIAP");
+		Assert.False (Level (19).isLocked);
+		Assert.True (Manager.isPurchased);
+		Assert.Equal (18, Manager.levelNumber);
+		Assert.False (OnScreen (UI.IAPPanelTween));
+		Assert.Equal (Level (19).numberOfCards, Cards ().Count);
+	}
+
+	[Fact]
 	public void PauseMenuContinuesRestartsAndExits ()
 	{
 		Open (2);
@@ -306,6 +345,7 @@ public class GameplayTests : GameTest
 		Open (2);
 		WaitForDeal ();
 		WinLevel ();
+		Assert.True (UI.restartButtonEndLevel.activeSelf);
 		Press ("RestartGameEndLevel");
 		Assert.False (OnScreen (UI.youwinSprTween));
 		Assert.Equal (1, Manager.levelNumber);

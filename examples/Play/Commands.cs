@@ -108,10 +108,8 @@ public static class Commands
 			panels.Add ("game over");
 		if (OnScreen (ui.youwinSprTween)) {
 			int won = new[] { ui.star1Filled, ui.star2Filled, ui.star3Filled }.Count (s => s.enabled);
-			panels.Add ("you win, " + won + " stars, total " + ui.scoreEndLevelLbl.text);
+			panels.Add ("you win, " + won + " stars, total " + ui.scoreEndLevelLbl.text + (ui.restartButtonEndLevel.activeSelf ? ", restart button" : ""));
 		}
-		if (ui.restartButtonEndLevel.activeSelf)
-			panels.Add ("restart button");
 		if (OnScreen (ui.IAPPanelTween))
 			panels.Add ("purchase");
 		if (ui.loadingPanel.enabled)
