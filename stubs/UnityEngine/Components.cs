@@ -80,12 +80,10 @@ namespace UnityEngine
 		public float length { get { return clip.length; } }
 	}
 
-	/// <summary>Plays named clips in game time; lastPlayed (host side, not Unity API) is the last clip started.</summary>
+	/// <summary>Keeps named clips; lastPlayed (host side, not Unity API) is the last clip started.</summary>
 	public class Animation : Behaviour
 	{
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState> ();
-		AnimationState playing;
-		double playedAt;
 		public AnimationClip clip;
 		public string lastPlayed { get; private set; }
 
@@ -102,15 +100,8 @@ namespace UnityEngine
 		{
 			if (!states.ContainsKey (animation))
 				return false;
-			playing = states [animation];
-			playedAt = Time.now;
 			lastPlayed = animation;
 			return true;
-		}
-
-		public bool IsPlaying (string name)
-		{
-			return playing != null && lastPlayed == name && Time.now < playedAt + playing.length / Mathf.Abs (playing.speed);
 		}
 
 		internal override Component CopyFor (GameObject owner)

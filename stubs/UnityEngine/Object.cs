@@ -157,11 +157,6 @@ namespace UnityEngine
 			SendMessage (methodName, null, options);
 		}
 
-		public void SendMessage (string methodName, object value)
-		{
-			SendMessage (methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
 		/// <summary>Calls the method, public or not, on each behaviour of this object, without the value where it takes none.</summary>
 		public void SendMessage (string methodName, object value, SendMessageOptions options)
 		{
@@ -200,16 +195,9 @@ namespace UnityEngine
 
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-
 		public T GetComponent<T> () where T : class
 		{
 			return gameObject.GetComponent<T> ();
-		}
-
-		public void SendMessage (string methodName, object value, SendMessageOptions options)
-		{
-			gameObject.SendMessage (methodName, value, options);
 		}
 
 		internal virtual Component CopyFor (GameObject owner)
