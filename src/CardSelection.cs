@@ -659,7 +659,7 @@ IEnumerator animateTimer()
 		}
 		
 		//select one card randomly
-		int randomRevealCard = Random.Range (1, ids.Length); 
+		int randomRevealCard = Random.Range (0, ids.Length); 
 		// Passes one card's id; whether its partner also goes depends on CardGenerator.
 		cardGenerator.DestroyCardsSelected(ids[randomRevealCard]);
 		
@@ -733,8 +733,9 @@ public void unfreezeTimer()
 			}
 			else if (score>GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scoreLevel)
 			{
+				// The new best takes the old best's place in the total.
+				GameManager.instance.loadedScore=GameManager.instance.previousScoreLevel-GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scoreLevel;
 				GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scoreLevel=score;
-				GameManager.instance.loadedScore=GameManager.instance.previousScoreLevel;
 				GameManager.instance.loadedScore+=score;
 			}
 		}

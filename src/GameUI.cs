@@ -403,7 +403,7 @@ public class GameUI : MonoBehaviour
         }
 
         // Levels from 144 on restart the displayed count. For example, level index 144 shows "1"
-        // and index 150 shows "7". LoadNextLevel always shows index + 1.
+        // and index 150 shows "7". CallLoadNextLevel counts the same way.
         if (GameManager.instance.levelNumber < 144)
         {
             levelLbl.text = "" + (GameManager.instance.levelNumber + 1);
@@ -1365,6 +1365,8 @@ public class GameUI : MonoBehaviour
         star1.enabled = false;
         star2.enabled = false;
         star3.enabled = false;
+        starGame3Bool = false;
+        starGame2Bool = false;
 
         timeTotal = GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].timeperLevel;
         if (E_EventNewLevelLoaded != null)
@@ -1390,7 +1392,7 @@ public class GameUI : MonoBehaviour
             musicGame.Play();
         }
 
-        levelLbl.text = "" + (GameManager.instance.levelNumber + 1);
+        levelLbl.text = "" + (GameManager.instance.levelNumber < 144 ? GameManager.instance.levelNumber + 1 : GameManager.instance.levelNumber - 143);
         SetProgressBar();
 
         ClearCards();
@@ -1580,7 +1582,7 @@ public class GameUI : MonoBehaviour
     {
         // While the game is paused, Escape leaves to the menu. While it runs, Escape opens the
         // pause menu. Both happen after 0.3 s.
-        if (Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             if (_gamePaused)
             {

@@ -161,6 +161,19 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
+	public void BurnPowerTakesTheLastPairWhileOneOfItsCardsIsPicked ()
+	{
+		PlayUpTo (4);
+		while (Cards ().Count > 2)
+			Match ();
+		Pick (Cards () [0]);
+		Commands.Run ("burn");
+		Assert.Empty (Cards ());
+		Engine.Run (8f);
+		Assert.True (OnScreen (UI.youwinSprTween));
+	}
+
+	[Fact]
 	public void LevelEndScoresStarsUnlocksTheNextLevelAndSaves ()
 	{
 		Open (2);
@@ -221,7 +234,17 @@ public class GameplayTests : GameTest
 	{
 		Open (2);
 		WaitForDeal ();
+		// Too slow for the time bonus.
+		WaitForBar (0.25f);
 		WinLevel ();
+		Assert.Equal (380, Level (2).scoreLevel);
+		Assert.Equal (380, Manager.loadedScore);
+		// A better score takes the old best's place in the total.
+		Press ("RestartGameEndLevel");
+		WaitForDeal ();
+		WinLevel ();
+		Assert.Equal (480, Level (2).scoreLevel);
+		Assert.Equal (480, Manager.loadedScore);
 		Press ("RestartGameEndLevel");
 		WaitForDeal ();
 		Miss ();
@@ -298,9 +321,11 @@ public class GameplayTests : GameTest
 		Match ();
 		// Pausing waits until the score popup has gone.
 		Engine.Run (1f);
-		Commands.Run ("escape");
+		// Held for a second: it pauses once and stays in the game.
+		Engine.Hold (KeyCode.Escape, 60);
 		Engine.Run (1.5f);
 		Assert.True (OnScreen (UI.pausePanelTween));
+		Assert.Equal ("Game", Application.loadedLevelName);
 		float held = Bar;
 		Press ("ContinueGame");
 		Assert.False (OnScreen (UI.pausePanelTween));

@@ -119,11 +119,15 @@ namespace UnityEngine
 			Input.up = false;
 		}
 
-		/// <summary>Holds a key for one frame.</summary>
-		public static void Hold (KeyCode key)
+		/// <summary>Holds a key down for a number of frames; it goes down in the first.</summary>
+		public static void Hold (KeyCode key, int frames = 1)
 		{
 			Input.key = key;
-			Frame ();
+			Input.keyDown = true;
+			for (; frames > 0; frames--) {
+				Frame ();
+				Input.keyDown = false;
+			}
 			Input.key = KeyCode.None;
 		}
 

@@ -18,7 +18,7 @@ namespace UnityEngine
 	/// <summary>Fed by Engine.Click and Engine.Hold.</summary>
 	public static class Input
 	{
-		internal static bool down, up;
+		internal static bool down, up, keyDown;
 		internal static KeyCode key;
 
 		public static Vector3 mousePosition { get; internal set; }
@@ -38,9 +38,14 @@ namespace UnityEngine
 			return code != KeyCode.None && key == code;
 		}
 
+		public static bool GetKeyDown (KeyCode code)
+		{
+			return keyDown && GetKey (code);
+		}
+
 		internal static void Clear ()
 		{
-			down = up = false;
+			down = up = keyDown = false;
 			key = KeyCode.None;
 		}
 	}
