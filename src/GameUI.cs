@@ -423,14 +423,13 @@ public class GameUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Freezing flips the pause state, which stops the bar tick through the _gamePaused setter. The
-    /// expression always yields !_gamePaused, so it is a plain toggle.
+    /// Freezing flips the pause state, which stops the bar tick through the _gamePaused setter.
     /// </summary>
     void FreezeTime()
     {
         frozenTime = true;
 
-        _gamePaused = (_gamePaused != !_gamePaused) ? !_gamePaused : _gamePaused;
+        _gamePaused = !_gamePaused;
     }
 
     /// <summary>
@@ -448,7 +447,7 @@ public class GameUI : MonoBehaviour
         }
         cardSelection.unfreezeTimer();
 
-        _gamePaused = (_gamePaused != !_gamePaused) ? !_gamePaused : _gamePaused;
+        _gamePaused = !_gamePaused;
     }
 
     void InitCards()
@@ -651,7 +650,7 @@ public class GameUI : MonoBehaviour
     {
         if (!_gamePaused && !scoreTween.enabled)
         {
-            _gamePaused = (_gamePaused != !_gamePaused) ? !_gamePaused : _gamePaused;
+            _gamePaused = !_gamePaused;
             if (E_EventGamePause != null)
             {
                 E_EventGamePause(_gamePaused);
@@ -695,7 +694,7 @@ public class GameUI : MonoBehaviour
     {
         if (!_gamePaused && !scoreTween.enabled)
         {
-            _gamePaused = (_gamePaused != !_gamePaused) ? !_gamePaused : _gamePaused;
+            _gamePaused = !_gamePaused;
             if (E_EventGamePause != null)
             {
                 E_EventGamePause(_gamePaused);
@@ -859,7 +858,7 @@ public class GameUI : MonoBehaviour
         {
             buttonPressed = true;
 
-            _gamePaused = (_gamePaused != !_gamePaused) ? !_gamePaused : _gamePaused;
+            _gamePaused = !_gamePaused;
 
             pausePanelTween.from = new Vector3(0f, 0f, -0.01f);
             // The panel slides past the right edge of the screen plus a 200 unit margin.
