@@ -127,7 +127,7 @@ public class GameUI : MonoBehaviour
     /// This is the repeat interval in seconds of UpdateProgressBarTimer. SetProgressBar derives it
     /// from the level time.
     /// </summary>
-    private float _maxtot;
+    private float barTickInterval;
 
     private bool frozenTime = false;
 
@@ -151,9 +151,9 @@ public class GameUI : MonoBehaviour
 
     /// <summary>
     /// Pausing cancels the repeating bar tick. Unpausing starts it again, with the first tick after
-    /// 0.5 s and then one every _maxtot seconds. Each assignment of false schedules a new repeating
-    /// tick. For that reason, callers such as LevelCanStart only unpause when the game is actually
-    /// paused.
+    /// 0.5 s and then one every barTickInterval seconds. Each assignment of false schedules a new
+    /// repeating tick. For that reason, callers such as LevelCanStart only unpause when the game is
+    /// actually paused.
     /// </summary>
     [HideInInspector]
     public bool _gamePaused
@@ -169,7 +169,7 @@ public class GameUI : MonoBehaviour
             }
             else
             {
-                InvokeRepeating("UpdateProgressBarTimer", 0.5f, _maxtot);
+                InvokeRepeating("UpdateProgressBarTimer", 0.5f, barTickInterval);
             }
         }
     }
@@ -621,9 +621,9 @@ public class GameUI : MonoBehaviour
 			progressTimerBar.transform.localScale = new Vector3(1f, 1f, 0);
 			break;
 		}
-        _maxtot = timeTotal / 100;
-        totalDecreaseBar = _maxtot / 100;
-        _maxtot = _maxtot - 0.2f;
+        barTickInterval = timeTotal / 100;
+        totalDecreaseBar = barTickInterval / 100;
+        barTickInterval = barTickInterval - 0.2f;
         barInUse = true;
     }
 
@@ -633,8 +633,7 @@ public class GameUI : MonoBehaviour
     /// </summary>
     void RecalculateNewBonusTime(float newBonustime)
     {
-        float newtimetotake = newBonustime / 100;
-        progressTimerBar.transform.localScale = progressTimerBar.transform.localScale - new Vector3(0, 0, newtimetotake);
+        progressTimerBar.transform.localScale = progressTimerBar.transform.localScale - new Vector3(0, 0, newBonustime / 100);
     }
 
     void Hide3DStuffForMenus()
