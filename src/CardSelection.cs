@@ -609,7 +609,7 @@ IEnumerator animateTimer()
 		if (GameManager.instance.soundEnabled==true)
 		{
 			// Starts the reversed clip after a delay given in samples, not seconds.
-			PowerupRevealSoundReversed.Play((ulong)120200);
+			PowerupRevealSoundReversed.Play(120200);
 		}
 		
 		piecesMatchOk=0;
@@ -627,11 +627,11 @@ IEnumerator animateTimer()
 	//reveal all cards
 	void FlipAllCards()
 	{
-		List<GameObject> duplicadas2 = cardGenerator.ReturnAvailableCards();
+		List<GameObject> availableCards = cardGenerator.ReturnAvailableCards();
 		
-		for (int x = 0; x < duplicadas2.Count; x++) 
+		for (int x = 0; x < availableCards.Count; x++) 
 		{
-			duplicadas2[x].AddComponent<CardRevealBonus>();
+			availableCards[x].AddComponent<CardRevealBonus>();
 		}
 	}
 	
@@ -651,17 +651,17 @@ IEnumerator animateTimer()
 		ReduceCardsAndIncreaseScore();
 		
 		//load cards on array
-		List<GameObject> duplicadas = cardGenerator.ReturnAvailableCards();
-		int[] ids = new int[duplicadas.Count];
+		List<GameObject> availableCards = cardGenerator.ReturnAvailableCards();
+		int[] ids = new int[availableCards.Count];
 		
-		for (int x = 0; x < duplicadas.Count; x++) {
-			ids[x] = duplicadas[x].GetComponent<CardID>().thisCardID;
+		for (int x = 0; x < availableCards.Count; x++) {
+			ids[x] = availableCards[x].GetComponent<CardID>().thisCardID;
 		}
 		
 		//select one card randomly
-		int randomRevealCard = Random.Range (0, ids.Length); 
+		int randomCard = Random.Range (0, ids.Length); 
 		// Passes one card's id; whether its partner also goes depends on CardGenerator.
-		cardGenerator.DestroyCardsSelected(ids[randomRevealCard]);
+		cardGenerator.DestroyCardsSelected(ids[randomCard]);
 		
 		if (cardsLeft==0)
 		{
