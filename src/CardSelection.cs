@@ -214,8 +214,8 @@ public class CardSelection : MonoBehaviour {
 		if (GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].levelAlreadyPlayed==true)
 		{
 			
-			// Rewinds to the total saved at level start, then removes the old best again, the same
-			// way Start does.
+			// Rewinds to the total saved at level start or at a new best, then removes the best
+			// again, the same way Start does.
 			GameManager.instance.loadedScore=GameManager.instance.previousScoreLevel;
 			
 			GameManager.instance.loadedScore-=GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scoreLevel;
@@ -737,6 +737,7 @@ public void unfreezeTimer()
 				GameManager.instance.loadedScore=GameManager.instance.previousScoreLevel-GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scoreLevel;
 				GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].scoreLevel=score;
 				GameManager.instance.loadedScore+=score;
+				GameManager.instance.previousScoreLevel=GameManager.instance.loadedScore;
 			}
 		}
 		else if (GameManager.instance.loadedLevels.listLevels[GameManager.instance.levelNumber].levelAlreadyPlayed==false)

@@ -232,26 +232,32 @@ public class GameplayTests : GameTest
 	[Fact]
 	public void ReplayedLevelKeepsItsBestScore ()
 	{
-		Open (2);
+		// Another level's best in the total, so the clamp at 0 hides no wrong rewind.
+		Open (1);
+		WaitForDeal ();
+		WinLevel ();
+		Press ("LoadNextLevel");
 		WaitForDeal ();
 		// Too slow for the time bonus.
 		WaitForBar (0.25f);
 		WinLevel ();
 		Assert.Equal (380, Level (2).scoreLevel);
-		Assert.Equal (380, Manager.loadedScore);
+		Assert.Equal (480 + 380, Manager.loadedScore);
 		// A better score takes the old best's place in the total.
 		Press ("RestartGameEndLevel");
 		WaitForDeal ();
 		WinLevel ();
 		Assert.Equal (480, Level (2).scoreLevel);
-		Assert.Equal (480, Manager.loadedScore);
+		Assert.Equal (480 + 480, Manager.loadedScore);
+		// A restart after a new best rewinds to the total without that best, and a lower score keeps it.
 		Press ("RestartGameEndLevel");
+		Assert.Equal ("480", UI.scoreLbl.text);
 		WaitForDeal ();
-		Miss ();
-		Miss ();
+		WaitForBar (0.25f);
 		WinLevel ();
 		Assert.Equal (480, Level (2).scoreLevel);
-		Assert.Equal (480, Manager.loadedScore);
+		DataPreferencesStorage saved = (DataPreferencesStorage)SaveData.Load ("OptionsPreferences.data", typeof(DataPreferencesStorage));
+		Assert.Equal (480 + 480, saved.totalScore);
 	}
 
 	[Fact]
