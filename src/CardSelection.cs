@@ -382,7 +382,7 @@ public class CardSelection : MonoBehaviour {
 		}
 		
 		yield return new WaitForSeconds(0.1f);
-		yield return new WaitForSeconds(matchTwo.transform.gameObject.animation.clip.length);
+		yield return new WaitForSeconds(matchTwo.animation.clip.length);
 		
 		
 		// Cards of a pair share a GameObject name; the name is the match key.
