@@ -338,10 +338,10 @@ public class CardSelection : MonoBehaviour {
 	}
 
 	//check bonus time for additional points when level is completed
-	void CheckBonusTime(float _value)
+	void CheckBonusTime(float timeUsed)
 	{
-		// Bonus applies only when the reported time value is 0.2 or below.
-		if (_value<=0.2f)
+		// Bonus applies only when 0.2 or less of the level time is used.
+		if (timeUsed<=0.2f)
 		{
 			score+=bonusScore;
 			GameManager.instance.loadedScore+=bonusScore;

@@ -47,7 +47,7 @@ public class GameUI : MonoBehaviour
     /// Reports the bar's z scale, which is the fraction of level time used from 0 to about 0.97. It
     /// is not a number of seconds.
     /// </summary>
-    public delegate void EventGetActualTime(float totalTime);
+    public delegate void EventGetActualTime(float timeUsed);
     public event EventGetActualTime E_EventGetActualTime;
 
     public Camera camera3D;
